@@ -1,0 +1,6 @@
+public enum LevelGoal
+{
+    Level,
+    Time,
+    Swings
+}

@@ -339,6 +339,9 @@ public class AppController : MonoBehaviour
             File.Delete(Application.persistentDataPath + "/progress.dat");
         }
 
+        Levels.Clear();
+        _loadedLevels = null;
+
         if (!Debug.isDebugBuild) return;
 
 

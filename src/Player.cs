@@ -264,6 +264,8 @@ public class Player : MonoBehaviour
         if (AppController.CurrentLevelStruct().BestTime != null)
         {
             BestTimeText.text = AppController.CurrentLevelStruct().BestTime.Value.ToString("F1");
+            BestTimeText.alpha = 1;
+            BestTimeLabel.alpha = 1;
         }
         else
         {
@@ -274,6 +276,8 @@ public class Player : MonoBehaviour
         if (AppController.CurrentLevelStruct().BestSwings != null)
         {
             BestSwingsText.text = AppController.CurrentLevelStruct().BestSwings.Value.ToString();
+            BestSwingsText.alpha = 1;
+            BestSwingsLabel.alpha = 1;
             
         }
         else

@@ -60,9 +60,8 @@ namespace UnityEngine
     {
         readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
 
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
-        public Shader shader { get; }
         public void SetFloat(int id, float value) => _floats[id] = value;
         public float GetFloat(int id) => _floats.TryGetValue(id, out var value) ? value : 0;
     }

@@ -93,8 +93,7 @@ public class LevelTests : GameTest
 
         StartPlaying(player);
         Assert.Equal(1, AppController.Levels["Level1"].NumberOfTries);
-        Assert.False(hook);
-        Assert.False(line.enabled);
+        Assert.False(hook || Find<Rigidbody2D>("RopeNode") || line.enabled);
 
         var aim = Scenes.ScreenPoint(player.PlayerBody.transform.position + new Vector3(3, 4));
         Host.Touch(aim.x, aim.y);

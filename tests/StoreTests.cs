@@ -113,10 +113,15 @@ public class StoreTests : GameTest
 
         var store = new TestStore { Owned = true };
         NPBinding.Billing = store;
-        iap.BuyItem("remove_ads");
-        Assert.Equal(("Already Purchased", "Purchased"), (LastDialog, Price("remove_ads")));
-        Assert.True(AppController.HasIAP("remove_ads"));
+        iap.BuyItem(Scenes.PaidProduct);
+        Assert.Equal(("Already Purchased", "Purchased", "Purchased"), (LastDialog, Price(Scenes.PaidProduct), Price("remove_ads")));
+        Assert.True(AppController.HasIAP(Scenes.PaidProduct) && AppController.HasIAP("remove_ads"));
+        Find<Trophy>("Section2").EnterSection();
+        Host.Frame();
+        Assert.Equal("Section2", Scene);
 
+        PlayerPrefs.DeleteAll();
+        iap = OpenStore();
         store.Owned = false;
         iap.BuyItem(Scenes.PaidProduct);
         Assert.Equal(1f, Loading);
@@ -127,11 +132,8 @@ public class StoreTests : GameTest
 
         store.Answer = Transaction(Scenes.PaidProduct, PURCHASED);
         iap.BuyItem(Scenes.PaidProduct);
-        Assert.Equal(("Purchase Successfull", "Purchased"), (LastDialog, Price(Scenes.PaidProduct)));
-        Assert.True(AppController.HasIAP(Scenes.PaidProduct));
-        Find<Trophy>("Section2").EnterSection();
-        Host.Frame();
-        Assert.Equal("Section2", Scene);
+        Assert.Equal(("Purchase Successfull", "Purchased", "Purchased"), (LastDialog, Price(Scenes.PaidProduct), Price("remove_ads")));
+        Assert.True(AppController.HasIAP(Scenes.PaidProduct) && AppController.HasIAP("remove_ads"));
     }
 
     [Fact]

@@ -91,7 +91,6 @@ public class ProgressTests : GameTest
         AppController.EnterLevel("Level1");
         AppController.CompleteLevelGoal(LevelGoal.Level);
         AppController.CompleteLevelGoal(LevelGoal.Swings);
-        AppController.SaveIAP("remove_ads");
         Restart();
         AppController.SaveIAP("remove_ads");
 

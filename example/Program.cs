@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using static Scenes;
 
 // The start: does Unity's part for one short session of the game, from the main menu through a level and
 // back to its map, giving the input a player gives and printing what each screen shows.
@@ -64,8 +65,6 @@ static void Run(float seconds)
         }
     }
 }
-
-static T Find<T>(string name) where T : Object => Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(o => o.name == name);
 
 static void Click(Button button)
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -32,6 +33,9 @@ public static class Scenes
         gameObject.transform.localPosition = new Vector3(x, y);
         return gameObject;
     }
+
+    public static T Find<T>(string name = null) where T : Object =>
+        Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(o => name == null || o.name == name);
 
     public static T Add<T>(string name, Transform parent = null) where T : Component => Make(name, parent).AddComponent<T>();
 

@@ -47,8 +47,7 @@ public abstract class GameTest : IDisposable
 
     protected static string Scene => SceneManager.GetActiveScene().name;
 
-    protected static T Find<T>(string name = null) where T : Object =>
-        Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(o => name == null || o.name == name);
+    protected static T Find<T>(string name = null) where T : Object => Scenes.Find<T>(name);
 
     protected static void Tap(Vector3 world)
     {

@@ -19,7 +19,7 @@ public class RopeHook : MonoBehaviour
     {
         _rigidbody.velocity = Vector2.zero;
 
-        if (other.attachedRigidbody.bodyType == RigidbodyType2D.Kinematic)
+        if (other.attachedRigidbody != null && other.attachedRigidbody.bodyType == RigidbodyType2D.Kinematic)
         {
             var offset = new Vector2(other.transform.position.x - transform.position.x,
                 other.transform.position.y - transform.position.y);

@@ -107,6 +107,14 @@ public class LevelTests : GameTest
         var time = double.Parse(player.TimeText.text);
         Host.Run(1);
         Assert.Equal(time + 1, double.Parse(player.TimeText.text), 0.11);
+
+        var rock = Scenes.Collider(Scenes.Make("Rock", null, 0, 30), 1, 1);
+        Host.Release();
+        Host.Frame();
+        Host.Touch(aim.x, aim.y);
+        Host.Run(0.1f);
+        Host.Trigger(Find<RopeHook>().gameObject, rock);
+        Assert.Equal("2", player.SwingText.text);
     }
 
     [Fact]

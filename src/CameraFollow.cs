@@ -93,7 +93,7 @@ public class CameraFollow : MonoBehaviour
             }
 
             orthoSize = focus.MaxOrthoSize;
-            float cameraVerticalSize = orthoSize * Screen.width / Screen.height;
+            float cameraVerticalSize = orthoSize;
             float cameraHorizontalSize = orthoSize * Screen.width / Screen.height;
             float playerDistanceY = Mathf.Abs(focusGO.transform.position.y - _player.transform.position.y);
             float playerDistanceX = Mathf.Abs(focusGO.transform.position.x - _player.transform.position.x);
@@ -101,8 +101,8 @@ public class CameraFollow : MonoBehaviour
             if (playerDistanceY < cameraVerticalSize && playerDistanceX < cameraHorizontalSize)
             {
                 Vector3 middlePosition = Vector3.Lerp(focusGO.transform.position, _player.transform.position, 0.5f);
-                float cameraVerticalSizeNeeded = playerDistanceY * (Screen.height / Screen.width);
-                float cameraHorizontalSizeNeeded = playerDistanceX * (Screen.height / Screen.width);
+                float cameraVerticalSizeNeeded = playerDistanceY * Screen.height / Screen.width;
+                float cameraHorizontalSizeNeeded = playerDistanceX * Screen.height / Screen.width;
                 orthoSize = Mathf.Max(focus.OrthoSize, Mathf.Min(cameraHorizontalSizeNeeded, cameraVerticalSizeNeeded));
 
                 return new Vector3(middlePosition.x, middlePosition.y, transform.position.z);

@@ -41,6 +41,10 @@ public class PropsTests : GameTest
         Assert.True((camera.transform.position - new Vector3(5.5f, 0, -10)).magnitude < 0.1f);
         Assert.Equal(8, camera.orthographicSize, 0.1);
 
+        (focus.OrthoSize, body.transform.position) = (2, new Vector3(7, 3));
+        Host.Run(3);
+        Assert.Equal(3 * 1920 / 1080f, camera.orthographicSize, 0.1);
+
         playerBody.IsFinished = true;
         Host.Run(4);
         Assert.True((camera.transform.position - new Vector3(20, 20, -10)).magnitude < 0.1f);

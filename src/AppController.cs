@@ -53,7 +53,7 @@ public class AppController : MonoBehaviour
 
         _adCheckCount++;
 
-        if (_adCheckCount != _adFrequency)
+        if (_adCheckCount < _adFrequency)
         {
             return false;
         }
@@ -166,7 +166,7 @@ public class AppController : MonoBehaviour
             {
                 branchLevel = lastLevel;
             }
-            else if (i == 1)
+            else if (i == 1 && lastLevel.NextLevel != null)
             {
                 branchLevel.ConnectedLevels.Add(lastLevel.NextLevel.SceneName);
             }

@@ -187,5 +187,15 @@ public class ProgressTests : GameTest
         AppController.CompleteLevelGoal(LevelGoal.Level);
         Assert.True(AppController.Levels["Level4"].LevelEnabled);
         Assert.False(AppController.Levels["Level3"].LevelEnabled);
+
+        Restart();
+        File.Delete(SavePath);
+        SceneManager.LoadScene("Branch");
+        Host.Frame();
+        Scenes.Section("Branch", 4);
+        levels = Object.FindObjectsOfType(typeof(Level)).Cast<Level>().ToArray();
+        levels[0].ConnectedLevels = new[] { levels[1].gameObject, levels[2].gameObject, levels[3].gameObject }.ToList();
+        Host.Frame();
+        Assert.Equal(new[] { "Level2", "Level3", "Level4" }, AppController.Levels["Level1"].ConnectedLevels);
     }
 }

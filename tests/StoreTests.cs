@@ -71,10 +71,17 @@ public class StoreTests : GameTest
         Assert.Equal(2, Advertisement.shownCount);
         Host.CloseAd();
 
+        Load("Level1");
+        Host.RemoteValues["AdFrequency"] = 1;
+        RemoteSettings.ForceUpdate();
+        Load("Level1");
+        Assert.Equal(3, Advertisement.shownCount);
+        Host.CloseAd();
+
         AppController.SaveIAP("remove_ads");
         Load("Level1");
         Load("Level1");
-        Assert.Equal(2, Advertisement.shownCount);
+        Assert.Equal(3, Advertisement.shownCount);
         Assert.False(Find<Player>().RemoveAdsButton.gameObject.activeSelf);
     }
 

@@ -169,10 +169,15 @@ public class ProgressTests : GameTest
     [Fact]
     public void ABranchJoinsAgainAtTheLevelAfterTheSecondOne()
     {
-        SceneManager.LoadScene("Branch");
-        Host.Frame();
-        Scenes.Section("Branch", 4);
-        var levels = Object.FindObjectsOfType(typeof(Level)).Cast<Level>().ToArray();
+        // A map of four levels whose connections the case sets before they start.
+        static Level[] Branch()
+        {
+            SceneManager.LoadScene("Branch");
+            Host.Frame();
+            Scenes.Section("Branch", 4);
+            return Object.FindObjectsOfType(typeof(Level)).Cast<Level>().ToArray();
+        }
+        var levels = Branch();
         levels[0].ConnectedLevels = new[] { levels[1].gameObject, levels[2].gameObject }.ToList();
         levels[1].ConnectedLevels = new[] { levels[3].gameObject }.ToList();
         Host.Frame();
@@ -190,10 +195,7 @@ public class ProgressTests : GameTest
 
         Restart();
         File.Delete(SavePath);
-        SceneManager.LoadScene("Branch");
-        Host.Frame();
-        Scenes.Section("Branch", 4);
-        levels = Object.FindObjectsOfType(typeof(Level)).Cast<Level>().ToArray();
+        levels = Branch();
         levels[0].ConnectedLevels = new[] { levels[1].gameObject, levels[2].gameObject, levels[3].gameObject }.ToList();
         Host.Frame();
         Assert.Equal(new[] { "Level2", "Level3", "Level4" }, AppController.Levels["Level1"].ConnectedLevels);

@@ -9,7 +9,7 @@ public class CameraFollow : MonoBehaviour
     public float BoundarySize = 5f;
 
     private GameObject _player;
-    private Camera _cameraComponet;
+    private Camera _cameraComponent;
     private Rigidbody2D _playerRigidBody;
     private GameObject _finish;
 
@@ -18,7 +18,7 @@ public class CameraFollow : MonoBehaviour
     void Start () {
         _finish = GameObject.FindWithTag("Finish");
         _player = FindObjectOfType<PlayerBody>().gameObject;
-        _cameraComponet = GetComponent<Camera>();
+        _cameraComponent = GetComponent<Camera>();
         _playerRigidBody = _player.GetComponent<Rigidbody2D>();
         _cameraFocuses = FindObjectsOfType(typeof(CameraFocus)) as CameraFocus[];
     }
@@ -61,7 +61,7 @@ public class CameraFollow : MonoBehaviour
         }
 
 
-        _cameraComponet.orthographicSize = Mathf.Lerp(_cameraComponet.orthographicSize, cameraNewOrthoSize, 2 * Time.deltaTime);
+        _cameraComponent.orthographicSize = Mathf.Lerp(_cameraComponent.orthographicSize, cameraNewOrthoSize, 2 * Time.deltaTime);
     }
 
     Vector3? GetFocusPosition(out float orthoSize)

@@ -392,11 +392,11 @@ public class Player : MonoBehaviour
                 ThrowRope(dir);
             }
 
-            const int nodeBspace = 1;
-            float separationFactor = 1.0f / (nodeBspace + 1);
+            const int pointsBetweenNodes = 1;
+            float separationFactor = 1.0f / (pointsBetweenNodes + 1);
 
             var lineRendererNodeCount = 2 + _hookNodes.Count;
-            lineRendererNodeCount += (lineRendererNodeCount * nodeBspace) - 1;
+            lineRendererNodeCount += (lineRendererNodeCount * pointsBetweenNodes) - 1;
 
             Vector3[] positions = new Vector3[lineRendererNodeCount];
 
@@ -408,12 +408,12 @@ public class Player : MonoBehaviour
             for (var i = 0; i < _hookNodes.Count; i++)
             {
                 var nodePos = _hookNodes[i].transform.localPosition;
-                for (int j = 1; j <= nodeBspace; j++)
+                for (int j = 1; j <= pointsBetweenNodes; j++)
                 {
                     positions[j + i * 2] = Vector3.Lerp(positions[i * 2], nodePos, separationFactor);
                 }
 
-                positions[(i + 1) * (1 + nodeBspace)] = nodePos;
+                positions[(i + 1) * (1 + pointsBetweenNodes)] = nodePos;
             }
 
             positions[lineRendererNodeCount - 2] = Vector3.Lerp(positions[lineRendererNodeCount - 3], positions[lineRendererNodeCount - 1], 0.5f);

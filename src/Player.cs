@@ -495,13 +495,13 @@ public class Player : MonoBehaviour
 
 
         DistanceJoint2D prevJoint = hookJoint;
-        var norm = hookPos;
+        var nodePosition = hookPos;
 
         for (var i = 0; i < HookNodeCount; i++)
         {
-            norm += hookToPlayerDir * ropeNodeDistance;
+            nodePosition += hookToPlayerDir * ropeNodeDistance;
 
-            var hookNode = Instantiate(RopeNode, norm, Quaternion.identity);
+            var hookNode = Instantiate(RopeNode, nodePosition, Quaternion.identity);
             hookNode.transform.parent = transform;
             var nodeJoint = hookNode.GetComponent<DistanceJoint2D>();
 

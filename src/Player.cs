@@ -243,7 +243,6 @@ public class Player : MonoBehaviour
         if (AppController.CurrentLevelStruct().NextLevel != null)
             NextButton.gameObject.SetActive(true);
         
-        var mapButtonRect = MapButton.GetComponent<RectTransform>();
         MapButton.GetComponent<UnityEngine.UI.Image>().color = new Color(1f, 1f, 1f, 0.0f);
         MapButton.gameObject.SetActive(true);
 

@@ -44,9 +44,9 @@ public class Level : MonoBehaviour {
 			myJoint.connectedBody = level.GetComponent<Level>().LevelBody;
 
 
-            GameObject lineRenderer = Instantiate(LevelConnector);
-            lineRenderer.transform.parent = ConnectorContainer.transform;
-            LineRenderer line = lineRenderer.GetComponent<LineRenderer>();
+            GameObject connector = Instantiate(LevelConnector);
+            connector.transform.parent = ConnectorContainer.transform;
+            LineRenderer line = connector.GetComponent<LineRenderer>();
             line.SetPositions(new Vector3[] {transform.position, level.transform.position});
             _lineRenderers.Add(line);
         }
